@@ -47,6 +47,11 @@ internal partial class MainClass
 		return list[iname];
 	}
 
+	private static void HandleException(object sender, UnhandledExceptionEventArgs e)
+	{
+		System.Windows.Forms.MessageBox.Show(e.ExceptionObject.ToString(), "shellfish");
+	}
+
 	[STAThread]
 	public static void Main(string[] a)
 	{
