@@ -7,7 +7,7 @@ using Produire.TypeModel;
 
 internal partial class MainClass
 {
-	private static ScriptEngine se;
+	private static ScriptEngine eng;
 	public static Dictionary<string,Assembly> list = new Dictionary<string,Assembly>();
 	
 	private static ResourceManager rm = new ResourceManager("shellfish.PApplication", typeof(MainClass).Assembly);
@@ -77,8 +77,7 @@ internal partial class MainClass
 		Assembly mainasm = Assembly.GetEntryAssembly();
 		
 		ScriptEngine.SetMessageNotifierName("Produire.CoreLibrary.WinFormMessageNotifier, Produire.WinControl, Version=1.0.0.0, Culture=neutral, PublicKeyToken=cdfd51753ea89a11");
-		se = new ScriptEngine();
-		ScriptEngine eng = se;
+		eng = new ScriptEngine();
 		eng.ApplicationArguments = a;
 		eng.SetInvokeControl();
 		eng.LoadAppResource("shellfish.PApplication");
