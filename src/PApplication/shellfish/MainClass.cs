@@ -53,16 +53,16 @@ internal partial class MainClass
 	}
 
 	[STAThread]
-	public static void Main(string[] a)
+	public static void Main(string[] args)
 	{
 		System.Windows.Forms.Application.EnableVisualStyles();
 		System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
 		RuntimeHelper.InitApp();
 		MainClass app = new MainClass();
-		app.RunCode(a);
+		app.RunCode(args);
 	}
 	
-	internal void RunCode(string[] a)
+	internal void RunCode(string[] args)
 	{
 		list = PluginManager.GetResourceAssemblies(list);
 		AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(Resolve);
@@ -78,7 +78,7 @@ internal partial class MainClass
 		
 		ScriptEngine.SetMessageNotifierName("Produire.CoreLibrary.WinFormMessageNotifier, Produire.WinControl, Version=1.0.0.0, Culture=neutral, PublicKeyToken=cdfd51753ea89a11");
 		eng = new ScriptEngine();
-		eng.ApplicationArguments = a;
+		eng.ApplicationArguments = args;
 		eng.SetInvokeControl();
 		eng.LoadAppResource("shellfish.PApplication");
 
